@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
@@ -6,7 +7,7 @@ namespace OAuth2.ClientCredentials
     /// <summary>
     ///  Handles caching for the Token Identity Authenticator utility
     /// </summary>
-    partial class CacheManager
+    public partial class CacheManager
     {
         /// <summary>
         ///  Singleton Design Pattern C# implementation
@@ -78,6 +79,16 @@ namespace OAuth2.ClientCredentials
                 }
             }
             return tokenFromCache;
+        }
+
+        /// <summary>
+        ///  Checks whether the token has expired
+        /// </summary>
+        /// <param name="authResponse"> Object with the token to check.</param>
+        /// <returns> True once the received time plus expires_in has passed.</returns>
+        private bool IsExpired(AuthResponse authResponse)
+        {
+            return authResponse.ReceivedAt.AddSeconds(authResponse.ExpiresIn) <= DateTime.UtcNow;
         }
 
         /// <summary>
