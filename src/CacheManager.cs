@@ -14,7 +14,7 @@ namespace OAuth2.ClientCredentials
         /// </summary>
         private static CacheManager instance = null;
         /// <summary>
-        /// Shared lock object for creating the instance; it guards only construction, not the
+        /// Shared lock object for creating the instance and for the
         /// dictionary reads and writes.
         /// </summary>
         private static readonly object padlock = new object();
@@ -67,15 +67,18 @@ namespace OAuth2.ClientCredentials
             // with a different secret or scope gets a separate entry.
             var key = JsonConvert.SerializeObject(authRequest);
             AuthResponse tokenFromCache = null;
-            if (dictionary.ContainsKey(key))
+            lock (padlock)
             {
-                tokenFromCache = JsonConvert.DeserializeObject<AuthResponse>(dictionary[key]);
-                // An expired token is removed on lookup, so the caller receives null and must
-                // request a new token.
-                if (IsExpired(tokenFromCache))
+                if (dictionary.ContainsKey(key))
                 {
-                    tokenFromCache = null;
-                    dictionary.Remove(key);
+                    tokenFromCache = JsonConvert.DeserializeObject<AuthResponse>(dictionary[key]);
+                    // An expired token is removed on lookup, so the caller receives null and must
+                    // request a new token.
+                    if (IsExpired(tokenFromCache))
+                    {
+                        tokenFromCache = null;
+                        dictionary.Remove(key);
+                    }
                 }
             }
             return tokenFromCache;
@@ -101,9 +104,12 @@ namespace OAuth2.ClientCredentials
             var key = JsonConvert.SerializeObject(authRequest);
             // An existing entry for the key is kept and the new response is ignored; after an
             // expired entry is dropped by a lookup, the next add succeeds.
-            if (!dictionary.ContainsKey(key))
+            lock (padlock)
             {
-                dictionary.Add(key, JsonConvert.SerializeObject(authResponse));
+                if (!dictionary.ContainsKey(key))
+                {
+                    dictionary.Add(key, JsonConvert.SerializeObject(authResponse));
+                }
             }
 
         }
@@ -113,7 +119,10 @@ namespace OAuth2.ClientCredentials
         /// </summary>
         public void CleanCache()
         {
-            dictionary.Clear();
+            lock (padlock)
+            {
+                dictionary.Clear();
+            }
         }
     }
 }

@@ -57,6 +57,16 @@ namespace OAuth2.ClientCredentials.Tests
         }
 
         [Fact]
+        public void ConcurrentAddsAreAllStored()
+        {
+            Parallel.For(0, 99999, i =>
+            {
+                cache.AddTokenToCache(new AuthRequest("id" + i, "secret"), Token("t"));
+                Assert.NotNull(cache.GetTokenFromCache(new AuthRequest("id" + i, "secret")));
+            });
+        }
+
+        [Fact]
         public void CleanCacheEmptiesTheCache()
         {
             cache.AddTokenToCache(authRequest, Token("t1"));

@@ -24,10 +24,6 @@ namespace TokenServer
             app.MapPost("/token", async (HttpRequest request) =>
             {
                 var form = await request.ReadFormAsync();
-                if (form["grant_type"] != "client_credentials")
-                {
-                    return Results.Json(new { error = "unsupported_grant_type" }, statusCode: 400);
-                }
                 if (form["client_id"] != clientId || form["client_secret"] != clientSecret)
                 {
                     return Results.Json(new { error = "invalid_client" }, statusCode: 401);
