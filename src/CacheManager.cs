@@ -7,7 +7,7 @@ namespace OAuth2.ClientCredentials
     /// <summary>
     ///  Handles caching for the Token Identity Authenticator utility
     /// </summary>
-    public partial class CacheManager
+    public class CacheManager
     {
         /// <summary>
         ///  Singleton Design Pattern C# implementation
